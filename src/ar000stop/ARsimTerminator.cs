@@ -111,7 +111,7 @@ namespace ar000stop
             string eventFullName = "AR000End" + GetInstanceName();
             // get event defined by instance name in ar000.exe process            
             EventWaitHandle ev = new EventWaitHandle(false, EventResetMode.AutoReset, eventFullName, out bool newlyCreated);
-            if ((ev == null) || (newlyCreated == true))
+            if ((ev == null) || newlyCreated)
             {
                 throw new Exception("Event AR000End was newly created or null");
             }

@@ -22,7 +22,7 @@ namespace ar000stop
             }
             catch (Exception)
             {
-                return (int)99;
+                return (int)StatusCodes.NotSet;
             }
         }
     }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Threading;
-using ar000stop;
 using Xunit;
 
 namespace ar000stop.Tests
